@@ -582,7 +582,7 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Persistance
 
 				if (startPositionManual)
 				{
-					c.StartPosition = FormStartPosition.WindowsDefaultLocation;
+					c.StartPosition = FormStartPosition.Manual;
 				}
 
 

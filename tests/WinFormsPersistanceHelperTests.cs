@@ -67,6 +67,15 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Tests
 				restored.Show();
 				Assert.Equal(saved, restored.DesktopBounds);
 			}
+
+			// A child form's location is not stored; it keeps its own, even when its window is made anew.
+			var parent = make(new Form { IsMdiContainer = true });
+			parent.Show();
+			var child = make(new Form { Name = "child", MdiParent = parent, StartPosition = FormStartPosition.Manual, Location = new Point(40, 30) });
+			WinFormsPersistanceHelper.RestoreState(storage, child);
+			child.Show();
+			child.ShowInTaskbar = false;
+			Assert.Equal(new Point(40, 30), child.Location);
 		}
 
 		[Fact]
