@@ -497,12 +497,11 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Persistance
 					{
 						var zoom = info.SuggestZoomPercent / 100.0;
 						var screenSize = SystemInformation.WorkingArea.Size;
-						var c_Size = c.Size;
 
 						int newWidth, newHeight;
 						// Integer division picks the axis with less room. Example: a 1920 by 1080
 						// screen and a 800 by 600 form give 2 and 1, so height drives the zoom.
-						if (screenSize.Width / c_Size.Width < screenSize.Height / c_Size.Height)
+						if (screenSize.Width / c.Width < screenSize.Height / c.Height)
 						{
 							newWidth = (int)(screenSize.Width * zoom);
 
@@ -667,12 +666,11 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Persistance
 					System.Diagnostics.Trace.TraceInformation("Respecting window ratio.");
 					var zoom = info.SuggestZoomPercent / 100.0;
 					var screenSize = SystemInformation.WorkingArea.Size;
-					var c_Size = c.Size;
 
 					int newWidth, newHeight;
 					// Integer division chooses the constraining axis, the same way as in the form
 					// restore. A zero form width or height throws here.
-					if (screenSize.Width / c_Size.Width < screenSize.Height / c_Size.Height)
+					if (screenSize.Width / c.Width < screenSize.Height / c.Height)
 					{
 						newWidth = (int)(screenSize.Width * zoom);
 
