@@ -41,7 +41,7 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Persistance
 			{
 				try
 				{
-					/// first take into account the name of the control, to be able to distinguish multiple controls.
+					// first take into account the name of the control, to be able to distinguish multiple controls.
 					var name = c.Name;
 					if(!String.IsNullOrEmpty(info?.AdditionalPrefix))
 					{
@@ -121,7 +121,7 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Persistance
 				{
 					// handling forms
 					case Form fo:
-						/// restore state of the form
+						// restore state of the form
 						return restoreState(storage, fo, info);
 					case SplitContainer sc:
 						restoreState(storage, sc, info);
@@ -249,7 +249,7 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Persistance
 		}
 
         /// <summary>
-		/// Limits the specified <paramref name="width"/> based on the restore information is limited by <paramref name="info" />. 
+		/// Limits the specified <paramref name="width"/> by the restore information <paramref name="info" />.
 		/// </summary>
 		/// <param name="width">The width to limit.</param>
 		/// <param name="info">The restore info used for limitation.</param>
@@ -266,7 +266,7 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Persistance
 		}
 
 		/// <summary>
-		/// Limits the specified <paramref name="height"/> based on the restore information is limited by <paramref name="info" />. 
+		/// Limits the specified <paramref name="height"/> by the restore information <paramref name="info" />.
 		/// </summary>
 		/// <param name="height">The height to limit.</param>
 		/// <param name="info">The restore info used for limitation.</param>
@@ -295,7 +295,7 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Persistance
             // coordinates.
             if (c.WindowState == FormWindowState.Normal)
             {
-                /// x and y
+                // x and y
                 var desktopBounds = DesktopWindowHelper.GetDesktopBounds(c);
                 TrySaveIntValue(storage, name + ".Left", desktopBounds.X);
                 TrySaveIntValue(storage, name + ".Top", desktopBounds.Y);
@@ -338,7 +338,7 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Persistance
 		{
 			var ret = new RestoreResult();
 
-			/// set start position
+			// set start position
 			var startPositionManual = !c.TopLevel || c.ParentForm != null;
 			var didApplyPersistentState = false;
 
@@ -649,7 +649,7 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Persistance
 		}
 
 		/// <summary>
-		/// Zooms to specified <paramref name="c"/>
+		/// Zooms the specified <paramref name="c"/>.
 		/// </summary>
 		/// <param name="c">The window.</param>
 		/// <param name="info">The info for the transformation.</param>
